@@ -246,10 +246,9 @@ public class BLManager : MonoBehaviour
 
                 if (iReadCount > 0)
                 {
-                    // The whole 65536-byte buffer is passed on, not only the first iReadCount
-                    // bytes, so bytes from an earlier, longer read can trail after a shorter
-                    // message.
-                    ParseCommand(buffer);
+                    byte[] data = new byte[iReadCount];
+                    Array.Copy(buffer, data, iReadCount);
+                    ParseCommand(data);
                 }
             }
             catch (Exception e)

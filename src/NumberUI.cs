@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 using LitJson;
 
 public class NumberUI : MonoBehaviour

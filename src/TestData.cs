@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using HealthEntities;
-using HealthEntities.Test;
 using UnityEngine.UI;
 using System;
 

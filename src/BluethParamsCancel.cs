@@ -1,0 +1,9 @@
+/// <summary>
+/// 指令：取消
+/// </summary>
+public class BluethParamsCancel : BluethParams
+{
+    public BluethParamsCancel() : base(Command.Cancel)
+    {
+    }
+}

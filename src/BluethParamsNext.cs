@@ -1,0 +1,9 @@
+/// <summary>
+/// 指令：下一个
+/// </summary>
+public class BluethParamsNext : BluethParams
+{
+    public BluethParamsNext() : base(Command.Next)
+    {
+    }
+}

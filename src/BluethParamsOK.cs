@@ -1,0 +1,9 @@
+/// <summary>
+/// 指令：确定
+/// </summary>
+public class BluethParamsOK : BluethParams
+{
+    public BluethParamsOK() : base(Command.OK)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 游戏状态
+/// </summary>
+public enum GameStateType
+{
+    LoginFailed
+}
