@@ -198,7 +198,8 @@ public class CheckManager : MonoBehaviour
     {
         this.userInfo = userInfo;
         CheckInfo.Instance.InitData();
-        contentObj.SetActive(true);
+        if (CanCheck())
+            contentObj.SetActive(true);
     }
 
     /// <summary>
@@ -404,15 +405,18 @@ public class CheckManager : MonoBehaviour
     public void CloseBlue(Action onfinished)
     {
         BluethParamsClose bluethParamsClose = new BluethParamsClose();
+        //设备应答和倒计时先到的一方结束，只结束一次
+        bool finished = false;
+        Action finishOnce = () => { if (!finished && onfinished != null) { finished = true; onfinished(); } };
         //倒计时断开连接
-        StartCountDown(onfinished);
+        StartCountDown(finishOnce);
 
         bLManager.SendCommand(bluethParamsClose.GenerateBits(), () => {
                 bLManager.BreakConnect(() => {
                     Debug.Log("正常断开连接");
                     if (onfinished != null)
                     {
-                        onfinished();
+                        finishOnce();
                     }
                 }); });
     }
@@ -452,7 +456,7 @@ public class CheckManager : MonoBehaviour
         if (finishAction != null)
         {
             // When the close-command callback has already disconnected, BreakConnect skips Close
-            // but still calls onfinished, so finishAction can run twice.
+            // but still calls onfinished; CloseBlue hands in a finishAction that runs only once.
             bLManager.BreakConnect(() => {
                 Debug.Log("断开连接");
                 if (finishAction != null)
@@ -519,6 +523,8 @@ public class CheckManager : MonoBehaviour
     /// </summary>
     public void Connect()
     {
+        //新连接不发送断开时留下的指令
+        bLManager.ClearCmd();
         bLManager.Connect(_IP.text);
     }
 

@@ -86,6 +86,12 @@ public class MainManager : MonoBehaviour
                 Debug.Log("当前检查不能返回");
                 return;
             }
+            if (CheckInfo.Instance.reportId == -1)
+            {
+                //余额不足未开始检查，没有报告可提交
+                ShowPanel(PanelType.UserInfo).GetComponent<UserInfoManager>().Init();
+                return;
+            }
             checkManager.BackOnClick((result) =>
             {
                 if (result == 1)

@@ -14,12 +14,13 @@ namespace UnityEngine
         internal bool prefab;    // a root kept outside every scene (Prefab.New, or a copy being built)
         internal bool ddol;      // a root kept through scene loads
         internal bool dying;
+        internal bool loading;   // a root made while its scene is being built: no life cycle until the build ends
         string m_Tag = "Untagged";
 
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, false) { Engine.roots.Add(this); Refresh(); }
+        public GameObject(string name) : this(name, false) { if (loading = SceneManagement.SceneManager.Building) SceneManagement.SceneManager.built.Add(this); Engine.roots.Add(this); Refresh(); }
         internal GameObject(string name, bool prefab)
         {
             this.name = name;
@@ -37,7 +38,7 @@ namespace UnityEngine
             {
                 if (destroyed || dying || !activeFlag) return false;
                 var p = transform.parent;
-                return p == null ? !prefab : p.gameObject.activeInHierarchy;
+                return p == null ? !prefab && !loading : p.gameObject.activeInHierarchy;
             }
         }
 

@@ -262,7 +262,8 @@ namespace UnityEngine
         /// <summary>Clears all engine state so a test starts fresh (objects get OnDisable/OnDestroy).</summary>
         public static void Reset()
         {
-            foreach (var root in Engine.roots.ToArray()) Engine.DestroyNow(root);
+            // As at quit: the scene's objects go first, then those kept through scene loads.
+            foreach (var root in Engine.roots.OrderBy(r => r.ddol).ToArray()) Engine.DestroyNow(root);
             Engine.roots.Clear();
             Engine.behaviours.Clear();
             Engine.toDestroy.Clear();

@@ -43,6 +43,8 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static bool Pending => pending != null;
+        internal static bool Building;
+        internal static readonly List<GameObject> built = new List<GameObject>();
 
         /// <summary>Called at the start of a frame: unloads the scene's objects, builds the new scene.</summary>
         internal static void SwapIfPending()
@@ -56,8 +58,14 @@ namespace UnityEngine.SceneManagement
                     if (!root.ddol && !root.prefab) Engine.DestroyNow(root);
             var old = active;
             if (single) active = new Scene(name);
+            // As after a scene file is read: the objects all exist before any Awake/OnEnable runs.
+            Building = true;
             try { builders[name](); }
             catch (Exception e) { Debug.LogException(e); }
+            Building = false;
+            foreach (var g in built) g.loading = false;
+            foreach (var g in built) if (g.transform.parent == null) g.Refresh();
+            built.Clear();
             if (single && activeSceneChanged != null)
                 foreach (UnityAction<Scene, Scene> call in activeSceneChanged.GetInvocationList())
                     try { call(old, active); }
@@ -69,6 +77,8 @@ namespace UnityEngine.SceneManagement
             builders.Clear();
             active = new Scene("");
             pending = null;
+            Building = false;
+            built.Clear();
             activeSceneChanged = null;
         }
     }
