@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static class TestScenes
+public static class TestScenes
 {
     public static void Register()
     {
