@@ -23,7 +23,7 @@ public class GameStateSerialUnique : GameStateUnique
     public void PrevGameState()
     {
         currentStateIndex--;
-        if (Loop && !CanPrevious()) {
+        if (Loop && currentStateIndex < 0) {
             currentStateIndex = sortedStates.Count - 1;
         }
         EnterGameState(currentStateIndex);

@@ -314,7 +314,7 @@ public class OutlineManager : MonoBehaviour
 			nextGuan++;
 		}
 		//完成测试
-		else if (nextGuan == spriteDict.Count)
+		else if (nextGuan == spriteDict.Count && isOk)
 		{
 			var l = new BluethParamsCancel();
 
