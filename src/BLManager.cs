@@ -282,10 +282,9 @@ public class BLManager : MonoBehaviour
         // the flags are left as they are.
         if (deviceStart && _client.Connected)
         {
-            _client.Close();
-            // The socket is closed before the thread is aborted so that a blocking Receive is
-            // released first.
+            // 先结束接收线程，再关闭连接：关闭后接收会不停抛出异常
             _acceptServerMsg.Abort();
+            _client.Close();
             deviceConnected = false;
             deviceStart = false;
             Debug.Log("已关闭：Click");

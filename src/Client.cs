@@ -93,10 +93,11 @@ public class Client : MonoBehaviour{
     public void Close()
     {
 
+        // 先结束接收线程，再关闭连接：关闭后接收会不停抛出异常
+        _acceptServerMsg.Abort();
         if (_client.Connected)
         {
             _client.Close();
         }
-        _acceptServerMsg.Abort();
     }
 }
