@@ -180,6 +180,7 @@ public class AddUser : MonoBehaviour
                 dialog.CreateDialog((string)jsonData["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
     IEnumerator PostAddUserInfo()
@@ -235,6 +236,7 @@ public class AddUser : MonoBehaviour
                 dialog.CreateDialog((string)jsonData["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
     public bool IsNaN()

@@ -117,5 +117,6 @@ public class ChangePassword : MonoBehaviour {
                 dialog.CreateDialog(Tools.Log.logFailed).Show();
             }
         }
+        webRequest.Dispose();
     }
 }

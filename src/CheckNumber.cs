@@ -284,7 +284,7 @@ public class CheckNumber : MonoBehaviour
                 dialog.CreateDialog(Tools.Log.NetFailed).Show();
             }
         }
-        
+        webRequest.Dispose();
     }
 
     /// <summary>

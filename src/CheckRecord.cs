@@ -116,6 +116,7 @@ public class CheckRecord : MonoBehaviour
                 dialog.CreateDialog((string)jsonData["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
     /// <summary>
@@ -146,6 +147,7 @@ public class CheckRecord : MonoBehaviour
         // 等待期间又选了别的记录，丢弃这次的结果
         if (reportId != curReportId)
         {
+            webRequest.Dispose();
             yield break;
         }
         if (webRequest.isHttpError || webRequest.isNetworkError)
@@ -167,6 +169,7 @@ public class CheckRecord : MonoBehaviour
                 dialog.CreateDialog((string)jsonData["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
     /// <summary>

@@ -136,6 +136,7 @@ public class ManagerLog : MonoBehaviour {
                 dialog.CreateDialog(Tools.Log.logFailed).Show();
             }
         }
+        webRequest.Dispose();
     }
 
 }

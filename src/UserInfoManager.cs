@@ -87,6 +87,7 @@ public class UserInfoManager : MonoBehaviour
                 dialog.CreateDialog((string)jsonData["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
     /// <summary>

@@ -146,6 +146,7 @@ public class UserInfoUI : MonoBehaviour {
         {
             Debug.Log(request.error);
             dialog.CreateDialog(Tools.Log.NetFailed).Show();
+            request.Dispose();
             yield break;
         }
         Debug.Log(request.downloadHandler.text);
@@ -169,5 +170,6 @@ public class UserInfoUI : MonoBehaviour {
         {
             dialog.CreateDialog("提示", (string)jsonData["msg"]).Show();
         }
+        request.Dispose();
     }
 }
