@@ -102,7 +102,8 @@ public class BLManager : MonoBehaviour
             // order once the link comes back, unless ClearCmd runs first.
             if (msgNeedSendQueue.Count> 0 && deviceConnected)
             {
-                var pair = msgNeedSendQueue.Dequeue();
+                KeyValuePair<byte[], Action> pair;
+                lock (msgNeedSendQueue) { pair = msgNeedSendQueue.Dequeue(); }
                 SendCommandA(pair.Key, pair.Value);
             }
         }
@@ -128,7 +129,8 @@ public class BLManager : MonoBehaviour
         try
         {
             // The callback runs only after Send returns without throwing; on any exception it is
-            // skipped and the command is not queued again.
+            // skipped and the command is not queued again. When the link has dropped, it is closed
+            // and the service restarted, so that Connect can link again.
             _client.Send(bytes);
             if (callback != null)
                 callback();
@@ -137,6 +139,11 @@ public class BLManager : MonoBehaviour
         catch (Exception e)
         {
             Console.WriteLine(e.Message);
+            if (!_client.Connected)
+            {
+                Close();
+                Init();
+            }
             return false;
         }
     }
@@ -147,8 +154,9 @@ public class BLManager : MonoBehaviour
     public void SendCommand(byte[] bytes,Action callback=null)
     {
         // Only enqueues; the actual send happens later on the main thread in Update, so callbacks
-        // that load scenes or touch UI run on the main thread.
-        msgNeedSendQueue.Enqueue(new KeyValuePair<byte[],Action>(bytes,callback));
+        // that load scenes or touch UI run on the main thread. The heartbeat timer enqueues from
+        // another thread, so the queue is locked.
+        lock (msgNeedSendQueue) { msgNeedSendQueue.Enqueue(new KeyValuePair<byte[],Action>(bytes,callback)); }
         
     }
 
@@ -157,7 +165,7 @@ public class BLManager : MonoBehaviour
     /// </summary>
     public void ClearCmd()
     {
-        msgNeedSendQueue.Clear();
+        lock (msgNeedSendQueue) { msgNeedSendQueue.Clear(); }
     }
 
     /// <summary>
@@ -240,8 +248,8 @@ public class BLManager : MonoBehaviour
         {
             try
             {
-                // Receive blocks this thread; the loop ends only through Abort in Close, because
-                // exceptions are caught and the loop keeps going.
+                // Receive blocks this thread; the loop ends when the device closes the link (0 bytes
+                // read), on a socket error, or through Abort in Close.
                 int iReadCount = _client.Receive(buffer);
 
                 if (iReadCount > 0)
@@ -250,10 +258,15 @@ public class BLManager : MonoBehaviour
                     Array.Copy(buffer, data, iReadCount);
                     ParseCommand(data);
                 }
+                else
+                {
+                    break;
+                }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                break;
             }
         }
     }
@@ -278,12 +291,13 @@ public class BLManager : MonoBehaviour
     /// </summary>
     public void Close()
     {
-        // Close acts only when StartUp has run and the socket still reports connected; otherwise
-        // the flags are left as they are.
-        if (deviceStart && _client.Connected)
+        // Close acts only when StartUp has run and Connect succeeded, also when the device has
+        // already dropped the link; otherwise the flags are left as they are.
+        if (deviceStart && deviceConnected)
         {
-            // 先结束接收线程，再关闭连接：关闭后接收会不停抛出异常
+            // 先结束接收线程，再关闭连接
             _acceptServerMsg.Abort();
+            m_HeartBitTimer.Dispose();
             _client.Close();
             deviceConnected = false;
             deviceStart = false;

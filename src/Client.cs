@@ -40,7 +40,7 @@ public class Client : MonoBehaviour{
     }
 
     //连接服务器的方法
-    public void Connect(string ip)
+    public bool Connect(string ip)
     {
         try
         {
@@ -48,10 +48,12 @@ public class Client : MonoBehaviour{
             //线程1，接受服务器端发过来的消息
             _acceptServerMsg = new Thread(AcceptServerMsg);
             _acceptServerMsg.Start();
+            return true;
         }
         catch (Exception e)
         {
             Console.WriteLine(e.Message);
+            return false;
         }
     }
 
@@ -65,12 +67,16 @@ public class Client : MonoBehaviour{
             {
                 //把接受到的消息写进缓存中
                 int length = _client.Receive(buffer);
+                //服务器已断开，结束接收
+                if (length == 0)
+                    break;
                 string str = Encoding.UTF8.GetString(buffer, 0, length);
                 Console.WriteLine("Reveive Msg Form Server:{0}", str);
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                break;
             }
         }
     }
@@ -93,11 +99,9 @@ public class Client : MonoBehaviour{
     public void Close()
     {
 
-        // 先结束接收线程，再关闭连接：关闭后接收会不停抛出异常
-        _acceptServerMsg.Abort();
-        if (_client.Connected)
-        {
-            _client.Close();
-        }
+        // 先结束接收线程，再关闭连接；连接失败或已断开时也关闭
+        if (_acceptServerMsg != null)
+            _acceptServerMsg.Abort();
+        _client.Close();
     }
 }

@@ -290,6 +290,17 @@ public class ClientJobTests
             c.Cmd("click Refresh");
             Assert.Equal("", PlayerPrefs.GetString("connectToDevice"));
             Assert.True(c.Device.Connected);
+
+            // 设备断开：接收线程结束；发送失败后连接关闭、服务重开，可以再连
+            var receive = (System.Threading.Thread)typeof(BLManager).GetField("_acceptServerMsg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bl);
+            c.Device.Stop();
+            c.Until(() => !receive.IsAlive, 5);
+            bl.SendCommand(new BluethParamsHeart().GenerateBits());
+            bl.SendCommand(new BluethParamsHeart().GenerateBits());
+            c.Until(() => Host.Text("ConnectState") == "连接", 5);
+            c.Device.Start();
+            c.Cmd("click Connect");
+            c.Until(() => Host.Text("ConnectState") == "已连接" && c.Device.Connected);
         }
     }
 

@@ -222,6 +222,14 @@ public class ComponentJobTests
             Assert.True(PlayerLoop.RunUntil(() => Read(sync, heard).Contains(ok + Environment.NewLine), 5));
             client.Close();
             Assert.True(PlayerLoop.RunUntil(() => !device.Connected, 5));
+
+            client.StartUp();                               // 设备断开后接收结束，不再空转打印空消息
+            client.Connect("127.0.0.1");
+            Assert.True(PlayerLoop.RunUntil(() => device.Connected, 5));
+            device.Stop();
+            System.Threading.Thread.Sleep(300);
+            Assert.DoesNotContain("Reveive Msg Form Server:" + Environment.NewLine, Read(sync, heard));
+            client.Close();
         }
         finally
         {
