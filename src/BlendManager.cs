@@ -61,8 +61,14 @@ public class BlendManager : MonoBehaviour
     }
 
     public void RefBtn() {
-        // float.Parse throws on text that is not a number.
-        curDistance = float.Parse(inputField.text);
+        // Text that is not a number shows the warning and keeps the distance.
+        float distance;
+        if (!float.TryParse(inputField.text, out distance))
+        {
+            warring.SetActive(true);
+            return;
+        }
+        curDistance = distance;
         SliderOnClick(curDistance);
     }
 
@@ -85,8 +91,10 @@ public class BlendManager : MonoBehaviour
     /// 检查数字
     /// </summary>
     public void CheckNumber() {
-        // Values outside 0–500 only show a warning; they are not rejected or clamped.
-        if (float.Parse(inputField.text)<0|| float.Parse(inputField.text)>500) {
+        // Values outside 0–500, or text that is not a number, only show a warning; they are not
+        // rejected or clamped.
+        float value;
+        if (!float.TryParse(inputField.text, out value) || value<0|| value>500) {
             warring.SetActive(true);
         }
 

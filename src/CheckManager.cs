@@ -439,6 +439,7 @@ public class CheckManager : MonoBehaviour
     /// </summary>
     public void StartCountDown(Action finishAction)
     {
+        tempTime = TotalTime;
         StartCoroutine(CountDown(finishAction));
     }
 
@@ -446,8 +447,8 @@ public class CheckManager : MonoBehaviour
 
     IEnumerator CountDown(Action finishAction)
     {
-        // tempTime is not reset here, only in Init, so a second countdown started before Init runs
-        // ends almost at once. With TotalTime 5 the loop runs six 1-second waits (5 down to 0).
+        // StartCountDown resets tempTime, so each countdown runs in full. With TotalTime 5 the loop
+        // runs six 1-second waits (5 down to 0).
         while(tempTime >= 0)
         {
             yield return new WaitForSeconds(1);
@@ -577,6 +578,7 @@ public class CheckManager : MonoBehaviour
                 dialog.CreateDialog("提示", (string)item["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
     /// <summary>
@@ -629,6 +631,7 @@ public class CheckManager : MonoBehaviour
                 dialog.CreateDialog((string)item["msg"]).Show();
             }
         }
+        webRequest.Dispose();
     }
 
 }

@@ -13,6 +13,7 @@ public class ContrastChildInfo2 : MonoBehaviour
     public void SetToggleGroup(ToggleGroup toggleGroup)
     {
         toggle.group = toggleGroup;
+        toggle.onValueChanged.RemoveListener(ShowText);
         toggle.onValueChanged.AddListener(ShowText);
     }
 
@@ -21,6 +22,7 @@ public class ContrastChildInfo2 : MonoBehaviour
         SetImageSprite(texture);
         SetOrientation(orientationType);
         action = toggleAction;
+        toggle.onValueChanged.RemoveListener(ShowText);
         toggle.onValueChanged.AddListener(ShowText);
     }
 

@@ -128,9 +128,9 @@ public class ContrastManager : MonoBehaviour
 
     public void ChangeImage(bool isOk)
     {
-        // A miss advances the eye before showing anything. 0 is left, 1 is right and 2 is finish.
-        // At 3 or above nothing happens.
-        if (!isOk)
+        // A miss, or the answer to an eye's last level, advances the eye before showing anything.
+        // 0 is left, 1 is right and 2 is finish. At 3 or above nothing happens.
+        if (!isOk || (leftOrRight == 0 && gradeA >= colorArray.Length) || (leftOrRight == 1 && gradeB >= colorArray.Length))
         {
             leftOrRight++;
         }
@@ -142,23 +142,15 @@ public class ContrastManager : MonoBehaviour
                 warring.text = "左眼";
                 Debug.Log("leftOrRight:" + leftOrRight + " gradeA:" + gradeA + " orientationTemp:" + orientationTemp);
                 ShowImage(leftOrRight, gradeA, orientationTemp);
-                // Showing the last level moves the state to the next eye, so the following call
-                // shows the other eye.
+                // The eye stays on its last level until that level is answered, so the answer
+                // counts for this eye.
                 gradeA++;
-                if (gradeA >= colorArray.Length)
-                {
-                    leftOrRight++;
-                }
                 break;
             case 1:
                 warring.text = "右眼";
                 Debug.Log("leftOrRight:" + leftOrRight + " gradeB:" + gradeB + " orientationTemp:" + orientationTemp);
                 ShowImage(leftOrRight, gradeB, orientationTemp);
                 gradeB++;
-                if (gradeB >= colorArray.Length)
-                {
-                    leftOrRight++;
-                }
                 break;
             case 2:
                 BluethParamsCancel bluethParamsCancel = new BluethParamsCancel();

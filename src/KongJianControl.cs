@@ -140,10 +140,13 @@ public class KongJianControl : MonoBehaviour
     {
         BluethParamsOpenScene otherBluethParams = new BluethParamsOpenScene(0);
         byte[] bytes = otherBluethParams.GenerateBits();
-        bLManager.SendCommand(bytes, () =>
+        if (bLManager != null)
         {
+            bLManager.SendCommand(bytes, () =>
+            {
 
-        });
+            });
+        }
     }
 
     void ShowCurrent(Vector3 v)
@@ -228,9 +231,12 @@ public class KongJianControl : MonoBehaviour
         isBack = true;
         BluethParamsOpenScene otherBluethParams = new BluethParamsOpenScene(0);
         byte[] bytes = otherBluethParams.GenerateBits();
-        bLManager.SendCommand(bytes, () =>
+        if (bLManager != null)
         {
-            SceneManager.LoadScene("Splash");
-        });
+            bLManager.SendCommand(bytes, () =>
+            {
+                SceneManager.LoadScene("Splash");
+            });
+        }
     }
 }

@@ -396,9 +396,10 @@ public class TestManager : MonoBehaviour
             Contrast4 contrast = new Contrast4();
             contrast.valueA = leftfive.ToString("f1");
             contrast.valueB = rightfive.ToString("f1");
-            // One decimal followed by the count as a superscript, so 0.8 with -2 gives "0.8⁻²".
-            contrast.valueC = leftmin.ToString("f1") + ReturnUnicode(leftselect);
-            contrast.valueD = rightmin.ToString("f1")+ ReturnUnicode(rightselect);
+            // The decimal value as shown followed by the count as a superscript, so 0.8 with -2
+            // gives "0.8⁻²" and 0.25 with -2 gives "0.25⁻²".
+            contrast.valueC = leftmin.ToString() + ReturnUnicode(leftselect);
+            contrast.valueD = rightmin.ToString()+ ReturnUnicode(rightselect);
             contrast.distance = curDistance.ToString();
             CheckInfo.Instance.contrast4 = contrast;
             Back();

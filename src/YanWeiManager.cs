@@ -134,9 +134,10 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
     {
         cur_inputField = inputField;
 
-        // int.Parse throws on empty or non-numeric text, so the input field should only allow
-        // digits.
-        int value = int.Parse(inputField.text);
+        // Empty or non-numeric text sends nothing.
+        int value;
+        if (!int.TryParse(inputField.text, out value))
+            return;
 
         BluethParamsChangeImage bluethParamsChangeImage = new BluethParamsChangeImage(value);
         byte[] data = bluethParamsChangeImage.GenerateBits();
@@ -433,6 +434,8 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
         result.Apply();
 
         var bytes = result.EncodeToJPG(60);
+        Destroy(screenShot);
+        Destroy(result);
 
         // The first capture fills left and the second fills right, whichever eye was drawn; a
         // third capture overwrites right.
