@@ -8,7 +8,7 @@ public class AssetHelper : UnitySingleton<AssetHelper>
     {
         // Reads the whole file into memory, then starts an asynchronous bundle load. The caller
         // yields on the returned request.
-        FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite);
+        FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
         byte[] bytes = new byte[fs.Length];
         fs.Read(bytes, 0, (int)fs.Length);
         fs.Close();

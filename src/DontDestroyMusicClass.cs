@@ -27,7 +27,7 @@ public class DontDestroyMusicClass : MonoBehaviour
         {
             clone = GameObject.Instantiate(MusicBk, transform.position, transform.rotation);
             isHave = true;
+            DontDestroyOnLoad(clone);
         }
-        DontDestroyOnLoad(clone);
     }
 }

@@ -51,7 +51,7 @@ public class GameStateSerialUnique : GameStateUnique
     }
     public bool CanNext() { return currentStateIndex < sortedStates.Count ? true : false; }
     public bool CanPrevious () { return currentStateIndex > 0 ? true : false; }
-    public bool CanRePlay () { return currentStateIndex > 0 && currentStateIndex < sortedStates.Count ? true : false; }
+    public bool CanRePlay () { return currentStateIndex >= 0 && currentStateIndex < sortedStates.Count ? true : false; }
     public void Next(){
         currentStateIndex++;
         if (Loop)
@@ -62,6 +62,7 @@ public class GameStateSerialUnique : GameStateUnique
         }
         else {
             if (!CanNext()) {
+                currentStateIndex = sortedStates.Count;
                 return;
             }
         }

@@ -3,7 +3,7 @@ using DG.Tweening;
 
 /// <summary>
 /// Moves back and forth between the two local positions forever, first toward TargetPosition1. Each
-/// leg's completion starts the other leg.
+/// leg's completion starts the other leg, each after MoveDelay.
 /// </summary>
 public class PingPongMove : MonoBehaviour
 {
@@ -22,6 +22,7 @@ public class PingPongMove : MonoBehaviour
     {
         var tweener = transform.DOLocalMove(TargetPosition1, MoveDuration);
         tweener.SetEase(MoveEase);
+        tweener.SetDelay(MoveDelay);
         tweener.OnComplete(OnMoveComplete1);
     }
     void OnMoveComplete1()
@@ -32,6 +33,7 @@ public class PingPongMove : MonoBehaviour
     {
         var tweener = transform.DOLocalMove(TargetPosition2, MoveDuration);
         tweener.SetEase(MoveEase);
+        tweener.SetDelay(MoveDelay);
         tweener.OnComplete(OnMoveComplete2);
     }
     void OnMoveComplete2()

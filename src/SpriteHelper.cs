@@ -19,7 +19,7 @@ public class SpriteHelper : MonoBehaviour
     void Start()
     {
         // The first registration wins. An empty or repeated name keeps this instance out of the
-        // map, and nothing here removes entries.
+        // map; OnDestroy removes the entry, so a reloaded scene's helper registers again.
         if (SpriteGroupName == string.Empty || spriteHelpers.ContainsKey(SpriteGroupName))
         {
             Debug.LogWarning("SpriteHelper SpriteGroupName is null or repeat!");
@@ -27,6 +27,12 @@ public class SpriteHelper : MonoBehaviour
         }
 
         spriteHelpers.Add(SpriteGroupName, this);
+    }
+
+    void OnDestroy()
+    {
+        if (spriteHelpers.ContainsValue(this))
+            spriteHelpers.Remove(SpriteGroupName);
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ public class UIChangeStateOnTrigger : EnterGameStateAction
     }
     /// <summary>
     /// Ignores the first second, then fires once on key release and ends. It checks once per
-    /// physics step.
+    /// frame, as the release lasts one frame.
     /// </summary>
     IEnumerator CheckKey()
     {
@@ -68,7 +68,7 @@ public class UIChangeStateOnTrigger : EnterGameStateAction
                 EnterGameState();
                 yield break;
             }
-            yield return new WaitForFixedUpdate();
+            yield return null;
         }
     }
 }

@@ -30,6 +30,7 @@ public class ComponentJobTests
             var pad = b.AddComponent<UIChangeStateOnTrigger>();     // B's action: the pad leads back to A while B is on
             pad.targetEventTriggerGO = Obj("Pad");
             pad.GameStateName = "/Flow/StateA";
+            pad.Key = KeyCode.Space;
             Add<UIChangeStateOnClick>("Next", a.transform).GameStateName = "/Flow/StateB";
             mark = Add<Text>("Mark");
             var trigger = mark.gameObject.AddComponent<GameStateTrigger>();
@@ -50,6 +51,11 @@ public class ComponentJobTests
         Assert.Equal("", tip.text);
         Click("Next");
         Assert.Equal("B", tip.text);
+        Time.timeScale = 0.5f;              // 两帧一个物理步，如帧率高于物理步时
+        PlayerLoop.Frames(101);             // 过了开头的一秒；按下的一帧有物理步，松开的一帧没有
+        PlayerLoop.Execute("key Space");
+        PlayerLoop.Frames(2);
+        Assert.Equal("A", tip.text);
     }
 
     [Fact]
@@ -89,6 +95,7 @@ public class ComponentJobTests
         string group = "Digits" + Guid.NewGuid();
         RawImage photo = null;
         Image panel = null;
+        SpriteHelper helper = null;
         Text said = null, date = null;
         try
         {
@@ -107,7 +114,7 @@ public class ComponentJobTests
                 var load = Add<UILoadImage>("Loader", ui);
                 load.targetRawImage = photo = Add<RawImage>("Photo", ui);
                 load.filePath = "photo.png";        // beside the data folder
-                var helper = Add<SpriteHelper>("Digits", ui);
+                helper = Add<SpriteHelper>("Digits", ui);
                 helper.SpriteGroupName = group;
                 helper.Sprites = sprites;
                 helper.PlayFrameInterval = 0.1f;
@@ -127,6 +134,13 @@ public class ComponentJobTests
             Assert.Same(sprites[1], panel.sprite);
             PlayerLoop.Frames(15);
             Assert.Same(sprites[2], panel.sprite);
+            Object.Destroy(helper.gameObject);  // 场景重新加载：旧的销毁，新的以同名注册
+            PlayerLoop.Frames(1);
+            var again = Add<SpriteHelper>("Digits", panel.transform.parent);
+            again.SpriteGroupName = group;
+            again.Sprites = new[] { Sprite("s4") };
+            PlayerLoop.Frames(2);
+            Assert.Same(again.Sprites[0], SpriteHelper.GetFristSprite(group));
 
             Assert.True(UIHelper.IsPointerOverUIObject(new Vector2(120, 90), "Panel"));
             Assert.False(UIHelper.IsPointerOverUIObject(new Vector2(400, 400), ""));

@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening), a Unity plug-in no registry serves: tweens of a Transform's local
-// position, moved once a frame by the player loop (PlayerLoop.Tick, Time.deltaTime) along their ease,
-// calling OnComplete at their end and removed then, or when killed or their object is destroyed.
+// position, moved once a frame by the player loop (PlayerLoop.Tick, Time.deltaTime) along their ease
+// after their delay, calling OnComplete at their end and removed then, or when killed or their object is destroyed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,6 +17,7 @@ namespace DG.Tweening
 
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
+        internal float delay;
         readonly float duration;
         float elapsed;
         bool started;
@@ -47,6 +48,7 @@ namespace DG.Tweening
         void Step(float delta)
         {
             if (Target == null) { Stop(); return; }
+            if (delay > 0) { delay -= delta; return; }
             if (!started) { started = true; Begin(); }
             elapsed += delta;
             if (elapsed < duration) { Apply(Eased(elapsed / duration)); return; }
@@ -130,6 +132,7 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
     }
 }
