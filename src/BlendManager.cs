@@ -192,8 +192,8 @@ public class BlendManager : MonoBehaviour
         }
 
         ShowInfoTex();
-        BluethParamsCancel OkParams = new BluethParamsCancel();
-        byte[] data = OkParams.GenerateBits();
+        BluethParamsCancel cancelParams = new BluethParamsCancel();
+        byte[] data = cancelParams.GenerateBits();
 
         bLManager.SendCommand(data, () =>
         {
@@ -207,8 +207,8 @@ public class BlendManager : MonoBehaviour
     {
 
         isBack = true;
-        BluethParamsOpenScene OkParams = new BluethParamsOpenScene(0);
-        byte[] data = OkParams.GenerateBits();
+        BluethParamsOpenScene openSceneParams = new BluethParamsOpenScene(0);
+        byte[] data = openSceneParams.GenerateBits();
 
         bLManager.SendCommand(data, () =>
         {

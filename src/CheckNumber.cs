@@ -159,10 +159,10 @@ public class CheckNumber : MonoBehaviour
             {
                 if (i < pageCur * 6)//小于6个显示一页
                 {
-                    GameObject numberPrefab2 = Instantiate(numberPrefab, numberPrefab_parent.transform);
-                    NumberUI numberUI = numberPrefab2.GetComponent<NumberUI>();
+                    GameObject numberObj = Instantiate(numberPrefab, numberPrefab_parent.transform);
+                    NumberUI numberUI = numberObj.GetComponent<NumberUI>();
                     numberUI.Create(numberInfos[i]);
-                    numberInfoPrefabs.Add(numberPrefab2);
+                    numberInfoPrefabs.Add(numberObj);
                 }
             }
             else
@@ -170,10 +170,10 @@ public class CheckNumber : MonoBehaviour
                 // Keeps only indexes in [(pageCur-1)*6, pageCur*6); page 3 shows indexes 12 to 17.
                 if (i < pageCur * 6 && i > (pageCur - 1) * 6-1)
                 {
-                    GameObject numberPrefab2 = Instantiate(numberPrefab, numberPrefab_parent.transform);
-                    NumberUI numberUI = numberPrefab2.GetComponent<NumberUI>();
+                    GameObject numberObj = Instantiate(numberPrefab, numberPrefab_parent.transform);
+                    NumberUI numberUI = numberObj.GetComponent<NumberUI>();
                     numberUI.Create(numberInfos[i]);
-                    numberInfoPrefabs.Add(numberPrefab2);
+                    numberInfoPrefabs.Add(numberObj);
                 }
             }
         }
@@ -192,17 +192,17 @@ public class CheckNumber : MonoBehaviour
         // later request reads whatever the user has picked.
         if (isFrist)
         {
-            DateTime dt = DateTime.Parse(DateTime.Now.ToShortDateString().ToString());
+            DateTime today = DateTime.Parse(DateTime.Now.ToShortDateString().ToString());
             // Step back to the first day of the current month; on the 15th, AddDays(-14) lands on
             // the 1st.
-            DateTime dt2 = dt.AddDays(-dt.Day + 1);
+            DateTime monthStart = today.AddDays(-today.Day + 1);
             // The first day of next month is sent as the end bound, so the first request covers
             // the whole current month while the end field shows only today.
-            DateTime dt3 = dt2.AddMonths(1);
-            startTxt.text = dt2.ToString("yyyy-MM-dd");
-            endTxt.text = dt.ToString("yyyy-MM-dd");
-            startStr = dt2.ToString("yyyy-MM-dd HH:mm:ss");
-            endStr = dt3.ToString("yyyy-MM-dd HH:mm:ss");
+            DateTime nextMonthStart = monthStart.AddMonths(1);
+            startTxt.text = monthStart.ToString("yyyy-MM-dd");
+            endTxt.text = today.ToString("yyyy-MM-dd");
+            startStr = monthStart.ToString("yyyy-MM-dd HH:mm:ss");
+            endStr = nextMonthStart.ToString("yyyy-MM-dd HH:mm:ss");
             isFrist = false;
         }
         else

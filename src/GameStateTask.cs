@@ -17,9 +17,9 @@ public class GameStateTask : GameState {
     public virtual void OnFinish(){
         //NOTE: we don't finish parent state when childrend are all done
         //we just trigger its child execute. if we want destroy parent the "Parent" state must be unique
-        GameStateSerialUnique reuqestMgr = Parent as GameStateSerialUnique;
-        if (reuqestMgr != null) {
-            reuqestMgr.NextGameState();
+        GameStateSerialUnique serialParent = Parent as GameStateSerialUnique;
+        if (serialParent != null) {
+            serialParent.NextGameState();
         }
     }
   

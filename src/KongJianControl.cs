@@ -68,8 +68,8 @@ public class KongJianControl : MonoBehaviour
 
     public void StartGame()
     {
-        BluethParamsOK otherBluethParams = new BluethParamsOK();
-        byte[] bytes = otherBluethParams.GenerateBits();
+        BluethParamsOK okParams = new BluethParamsOK();
+        byte[] bytes = okParams.GenerateBits();
         if (bLManager != null)
         {
             bLManager.SendCommand(bytes, null);
@@ -81,17 +81,17 @@ public class KongJianControl : MonoBehaviour
     public void OnDropValueChange(Dropdown d)
     {
         // d.value indexes jiaodu directly, so a fourth dropdown option would throw here.
-        int a = jiaodu[d.value];
-        BluethParamsChangeImage otherBluethParams = new BluethParamsChangeImage(a);
-        byte[] bytes = otherBluethParams.GenerateBits();
+        int angle = jiaodu[d.value];
+        BluethParamsChangeImage changeImageParams = new BluethParamsChangeImage(angle);
+        byte[] bytes = changeImageParams.GenerateBits();
         if (bLManager != null)
         {
             bLManager.SendCommand(bytes, null);
         }
 
-        _jiaodu = a;
+        _jiaodu = angle;
         // Resizes only the child picked by the last SyncPoint, or child 0 before any arrives.
-        childList[cur_index].SetImageSize(a);
+        childList[cur_index].SetImageSize(angle);
     }
 
     void OnDestroy()
@@ -106,12 +106,12 @@ public class KongJianControl : MonoBehaviour
         {
 
             case Command.SyncPoint:
-                BluethParamsSyncPoint p4 = p as BluethParamsSyncPoint;
-                ShowCurrent(p4.Point);
+                BluethParamsSyncPoint syncPoint = p as BluethParamsSyncPoint;
+                ShowCurrent(syncPoint.Point);
                 break;
             case Command.ChangeImage:
-                BluethParamsChangeImage p5 = p as BluethParamsChangeImage;
-                ShowResult(p5.ImageId);
+                BluethParamsChangeImage changeImage = p as BluethParamsChangeImage;
+                ShowResult(changeImage.ImageId);
                 break;
         }
 
@@ -138,8 +138,8 @@ public class KongJianControl : MonoBehaviour
     }
     public void ToClientMessage()
     {
-        BluethParamsOpenScene otherBluethParams = new BluethParamsOpenScene(0);
-        byte[] bytes = otherBluethParams.GenerateBits();
+        BluethParamsOpenScene openSceneParams = new BluethParamsOpenScene(0);
+        byte[] bytes = openSceneParams.GenerateBits();
         if (bLManager != null)
         {
             bLManager.SendCommand(bytes, () =>
@@ -229,8 +229,8 @@ public class KongJianControl : MonoBehaviour
     {
         // Set before sending so the timer in Update starts whether or not the callback runs.
         isBack = true;
-        BluethParamsOpenScene otherBluethParams = new BluethParamsOpenScene(0);
-        byte[] bytes = otherBluethParams.GenerateBits();
+        BluethParamsOpenScene openSceneParams = new BluethParamsOpenScene(0);
+        byte[] bytes = openSceneParams.GenerateBits();
         if (bLManager != null)
         {
             bLManager.SendCommand(bytes, () =>

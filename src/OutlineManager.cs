@@ -316,9 +316,9 @@ public class OutlineManager : MonoBehaviour
 		//完成测试
 		else if (nextGuan == spriteDict.Count && isOk)
 		{
-			var l = new BluethParamsCancel();
+			var cancelParams = new BluethParamsCancel();
 
-			bLManager.SendCommand(l.GenerateBits(), () =>
+			bLManager.SendCommand(cancelParams.GenerateBits(), () =>
 			{
 				walls[curGuan].SetActive(true);
 				finishTex.text = "视觉轮廓检测：第 " + nextGuan + " 级";
@@ -328,9 +328,9 @@ public class OutlineManager : MonoBehaviour
 		}
 		else
 		{
-			var l = new BluethParamsCancel();
+			var cancelParams = new BluethParamsCancel();
 
-			bLManager.SendCommand(l.GenerateBits(), () =>
+			bLManager.SendCommand(cancelParams.GenerateBits(), () =>
 			{
 				finishTex.text = "视觉轮廓检测：第 " + curGuan + " 级";
 				finishguan = curGuan;

@@ -91,20 +91,20 @@ public class TestManager : MonoBehaviour
     {
 
         string target = string.Empty;
-        string loging = string.Empty;
+        string sign = string.Empty;
         if (number > 0)
         {
             //⁺
-            loging = "⁺";
+            sign = "⁺";
         }
         else if (number == 0)
         {
-            loging = string.Empty;
+            sign = string.Empty;
         }
         else
         {
             //⁻
-            loging = "⁻";
+            sign = "⁻";
         }
 
 
@@ -161,7 +161,7 @@ public class TestManager : MonoBehaviour
 
             }
         }
-        return loging + target;
+        return sign + target;
 
     }
 

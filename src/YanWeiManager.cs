@@ -380,7 +380,7 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
     /// </summary>
     public void ScreenshotPreview()
     {
-        CaptureScreen1(() =>
+        CaptureScreen(() =>
         {
             BluethParamsChangeEye_CL bluethParamsChangeEye_CL = new BluethParamsChangeEye_CL();
             byte[] data = bluethParamsChangeEye_CL.GenerateBits();
@@ -396,12 +396,12 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
     /// <summary>
     /// 截屏
     /// </summary>
-    public void CaptureScreen1(Action onFinished)
+    public void CaptureScreen(Action onFinished)
     {
-        StartCoroutine(CaptureScreen1IE(onFinished));
+        StartCoroutine(CaptureScreenIE(onFinished));
     }
 
-    private IEnumerator CaptureScreen1IE(Action onFinished)
+    private IEnumerator CaptureScreenIE(Action onFinished)
     {
         // ReadPixels needs the frame to be fully rendered, so the capture waits for the end of the
         // frame.
@@ -410,11 +410,11 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
         // The capture area is sized for a 1920-wide layout and scaled to the real screen width,
         // centred. On a 960-wide screen with a 600×600 area, the scale is 0.5 and the rect is
         // 300×300.
-        var radio = Screen.width / 1920f;
-        int x = (int)(Screen.width / 2f - captureArea.rect.width * radio / 2f);
-        int y = (int)(Screen.height / 2f - captureArea.rect.height * radio / 2f);
+        var scale = Screen.width / 1920f;
+        int x = (int)(Screen.width / 2f - captureArea.rect.width * scale / 2f);
+        int y = (int)(Screen.height / 2f - captureArea.rect.height * scale / 2f);
 
-        Rect rect = new Rect(x, y, captureArea.rect.width * radio, captureArea.rect.height * radio);
+        Rect rect = new Rect(x, y, captureArea.rect.width * scale, captureArea.rect.height * scale);
         var screenShot = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, false);
         screenShot.ReadPixels(rect, 0, 0);
         screenShot.Apply();
@@ -587,29 +587,29 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
         Debug.Log("YanWeiManager SaveData");
         // Falls back to "50" when the distance field was never edited, since cur_inputField is
         // only set by OnInputTextChangeValue.
-        string TT = "50";
+        string distance = "50";
         if (cur_inputField != null)
         {
 
-            TT = cur_inputField.text;
+            distance = cur_inputField.text;
         }
         // This replaces any earlier hess record; the point record is kept if present, so the
         // collected gaze points survive.
         CheckInfo.Instance.hess = new Hess();
         CheckInfo.Instance.hess.left = left;
-        CheckInfo.Instance.hess.distance = TT;
+        CheckInfo.Instance.hess.distance = distance;
         CheckInfo.Instance.hess.right = right;
         if (CheckInfo.Instance.hessPoint == null)
         {
             CheckInfo.Instance.hessPoint = new Hess_Point();
         }
 
-        CheckInfo.Instance.hessPoint.distance = TT;
+        CheckInfo.Instance.hessPoint.distance = distance;
 
-        BluethParamsOpenScene DuandianParams = new BluethParamsOpenScene(0);
+        BluethParamsOpenScene openSceneParams = new BluethParamsOpenScene(0);
         // Same fallback as ToClientMessage: the scene loads after 3 seconds even without a reply.
         isBack = true;
-        byte[] data = DuandianParams.GenerateBits();
+        byte[] data = openSceneParams.GenerateBits();
         bLManager.SendCommand(data, () =>
         {
             SceneManager.LoadScene("Splash");
