@@ -192,7 +192,7 @@ public class CheckNumber : MonoBehaviour
         // later request reads whatever the user has picked.
         if (isFrist)
         {
-            DateTime today = DateTime.Parse(DateTime.Now.ToShortDateString().ToString());
+            DateTime today = DateTime.Parse(DateTime.Now.ToShortDateString());
             // Step back to the first day of the current month; on the 15th, AddDays(-14) lands on
             // the 1st.
             DateTime monthStart = today.AddDays(-today.Day + 1);

@@ -400,8 +400,6 @@ public class Contrast4Manager : MonoBehaviour
         // gives about 40.7.
         float temp = 200 * angles[index] * 0.00290888f;
 
-        float tipInch = 72 / 25.4f;
-
         return temp * 7;
     }
 

@@ -43,8 +43,6 @@ public class OutlineManager : MonoBehaviour
 	/// </summary>
 	int nextGuan = 1;
 
-	static Action kv;
-
 	List<int> temoNames = new List<int>();
 
 	private void Start()
@@ -308,7 +306,7 @@ public class OutlineManager : MonoBehaviour
 		if (nextGuan < spriteDict.Count && isOk)
 		{
 			walls[curGuan].SetActive(true);
-			curGuan = int.Parse(nextGuan.ToString());
+			curGuan = nextGuan;
 			ShowGuanImage(nextGuan);
 
 			nextGuan++;

@@ -93,8 +93,6 @@ public class SameManager : MonoBehaviour
     float curDistance;
     private bool isBack;
 
-    private static Action kz;
-
     public Text distanceTex;
 
     float backTime = 3;
@@ -311,20 +309,20 @@ public class SameManager : MonoBehaviour
             case 0:
                     BluethParamsChangeEye_CL bluethParamsChangeEye = new BluethParamsChangeEye_CL();
                     byte[] packChangeEye = bluethParamsChangeEye.GenerateBits();
-                    bLManager.SendCommand(packChangeEye, new Action(() => {
+                    bLManager.SendCommand(packChangeEye, () => {
                      ismoveLaohu = true;
                      // RefBtn reapplies the distance, which recentres both canvases and zeroes the
                      // step counters, so alignment starts over for the newly chosen eye.
                      RefBtn();
-                    }));
+                    });
                 break;
             case 1:
                 BluethParamsNotSee_CL bluethParamsNotChange = new BluethParamsNotSee_CL();
                 byte[] packNotChange = bluethParamsNotChange.GenerateBits();
-                    bLManager.SendCommand(packNotChange, new Action(() => {
+                    bLManager.SendCommand(packNotChange, () => {
                      ismoveLaohu = false;
                      RefBtn();
-                }));
+                });
 
                 break;
             default:
@@ -346,10 +344,10 @@ public class SameManager : MonoBehaviour
         BluethParamsChangeImage bluethParamsChangeImage = new BluethParamsChangeImage((int)value);
         //2.修改分立图片距离
         byte[] packChangeImage = bluethParamsChangeImage.GenerateBits();
-        bLManager.SendCommand(packChangeImage, new Action(() =>
+        bLManager.SendCommand(packChangeImage, () =>
         {
             ChangeDistance(value);
-        }));
+        });
         
     }
 
@@ -394,7 +392,7 @@ public class SameManager : MonoBehaviour
         //6.分立图片左移
         byte[] packOk = bluethParamsOK.GenerateBits();
 
-        bLManager.SendCommand(packOk, new Action(() =>
+        bLManager.SendCommand(packOk, () =>
         {
         if (ismoveLaohu)
         {
@@ -404,7 +402,7 @@ public class SameManager : MonoBehaviour
         {
             leftCanves.transform.localPosition = new Vector3(leftCanves.transform.localPosition.x - offset, leftCanves.transform.localPosition.y, leftCanves.transform.localPosition.z);
         }
-        }));
+        });
     }
 
     public void Right()
@@ -414,7 +412,7 @@ public class SameManager : MonoBehaviour
         //7.分立图片右移
         byte[] packCancel = bluethParamsCancel.GenerateBits();
 
-        bLManager.SendCommand(packCancel, new Action(() =>
+        bLManager.SendCommand(packCancel, () =>
         {
         if (ismoveLaohu)
         {
@@ -424,7 +422,7 @@ public class SameManager : MonoBehaviour
         {
             leftCanves.transform.localPosition = new Vector3(leftCanves.transform.localPosition.x + offset, leftCanves.transform.localPosition.y, leftCanves.transform.localPosition.z);
         }
-        }));
+        });
     }
 
     public void Up()
@@ -436,7 +434,7 @@ public class SameManager : MonoBehaviour
         //2.上移分立图片
         byte[] packLast = bluethParamsLast.GenerateBits();
 
-        bLManager.SendCommand(packLast, new Action(() =>
+        bLManager.SendCommand(packLast, () =>
         {
         if (ismoveLaohu)
         {
@@ -446,7 +444,7 @@ public class SameManager : MonoBehaviour
         {
             leftCanves.transform.localPosition = new Vector3(leftCanves.transform.localPosition.x, leftCanves.transform.localPosition.y + offset, leftCanves.transform.localPosition.z);
         }
-        }));
+        });
     }
 
     public void Down()
@@ -456,7 +454,7 @@ public class SameManager : MonoBehaviour
         //4.下移分立图片
         byte[] packNext = bluethParamsNext.GenerateBits();
 
-        bLManager.SendCommand(packNext, new Action(() =>
+        bLManager.SendCommand(packNext, () =>
         {
         if (ismoveLaohu)
         {
@@ -466,7 +464,7 @@ public class SameManager : MonoBehaviour
         {
             leftCanves.transform.localPosition = new Vector3(leftCanves.transform.localPosition.x, leftCanves.transform.localPosition.y - offset, leftCanves.transform.localPosition.z);
         }
-        }));
+        });
     }
 
     private void OnEnable()
@@ -553,10 +551,10 @@ public class SameManager : MonoBehaviour
 
         //切换主菜单
         byte[] packOpenScene = bluethParamsOpenScene.GenerateBits();
-        bLManager.SendCommand(packOpenScene, new Action(() =>
+        bLManager.SendCommand(packOpenScene, () =>
         {
             SceneManager.LoadScene("Splash");
-        }));
+        });
     }
 
     public void ShowInfo()

@@ -78,7 +78,6 @@ public class TestManager : MonoBehaviour
 
     private bool isBack;
 
-    private static Action lh;
     void Start()
     {
     }
@@ -296,10 +295,10 @@ public class TestManager : MonoBehaviour
         BluethParamsLiTiImage bluethParamsLiTiImage = new BluethParamsLiTiImage(index, index, index, true);
         Debug.Log(" btnOnClick:" + index);
         byte[] packLiTiImage = bluethParamsLiTiImage.GenerateBits();
-        bLManager.SendCommand(packLiTiImage, new Action(() => {
+        bLManager.SendCommand(packLiTiImage, () => {
             this.SetTestInfo(bLManager, curDistance, isLeft, index, minIndex, mins, fives, texture, tempDict);
             Debug.Log("showlast：" + index);
-        }));
+        });
     }
     public void NextOnClick()
     {
@@ -312,10 +311,10 @@ public class TestManager : MonoBehaviour
         BluethParamsLiTiImage bluethParamsLiTiImage = new BluethParamsLiTiImage(index, index, index, true);
         Debug.Log(" btnOnClick:" + index);
         byte[] packLiTiImage = bluethParamsLiTiImage.GenerateBits();
-        bLManager.SendCommand(packLiTiImage, new Action(() => {
+        bLManager.SendCommand(packLiTiImage, () => {
             this.SetTestInfo(bLManager, curDistance, isLeft, index, minIndex, mins, fives, texture, tempDict);
             Debug.Log("shownext：" + index);
-        }));
+        });
 
 
     }
@@ -384,12 +383,12 @@ public class TestManager : MonoBehaviour
 
             BluethParamsChangeEye_CL bluethParamsChangeEye = new BluethParamsChangeEye_CL();
             byte[] packChangeEye = bluethParamsChangeEye.GenerateBits();
-            bLManager.SendCommand(packChangeEye, new Action(() =>
+            bLManager.SendCommand(packChangeEye, () =>
             {
                 showpanel.SetActive(false);
                 contrast4.ChangeLeft();
                 contrast4.BackMain();
-            }));
+            });
         }
         else
         {
@@ -413,10 +412,10 @@ public class TestManager : MonoBehaviour
 
         //切换主菜单
         byte[] packOpenScene = bluethParamsOpenScene.GenerateBits();
-        bLManager.SendCommand(packOpenScene, new Action(() =>
+        bLManager.SendCommand(packOpenScene, () =>
         {
             SceneManager.LoadScene("Splash");
-        }));
+        });
 
     }
 }

@@ -24,8 +24,7 @@ public class UIChangeStateOnTrigger : EnterGameStateAction
         entry = new EventTrigger.Entry();
         entry.eventID = EventTriggerType.PointerClick;
         entry.callback = new EventTrigger.TriggerEvent();
-        UnityEngine.Events.UnityAction<BaseEventData> callback = new UnityEngine.Events.UnityAction<BaseEventData>(OnClick);
-        entry.callback.AddListener(callback);
+        entry.callback.AddListener(OnClick);
     }
 
     public virtual void OnClick(BaseEventData eventData)

@@ -292,9 +292,8 @@ public class YanWeiManager : UnitySingleton<YanWeiManager>, IReportSaveData
         instanceTransform.localPosition = position;
         RectTransform rectTransform = instanceTransform.GetComponent<RectTransform>();
         rectTransform.localPosition = position;
-        Vector3 temp = position;
         // The local position recorded here is what the line lengths are measured from.
-        targetPos.Add(new Vector2(temp.x, temp.y));
+        targetPos.Add(position);
     }
 
     /// <summary>
