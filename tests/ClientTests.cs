@@ -10,8 +10,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 1–13: the client's panels, run from Splash through the console.</summary>
-public class ClientJobTests
+/// <summary>The client's panels, run from Splash through the console.</summary>
+public class ClientTests
 {
     /// <summary>Calls the web service as a second client would (setup and checking what it stored).</summary>
     static JsonData Api(string path, string json)
@@ -246,7 +246,7 @@ public class ClientJobTests
             c.Cmd("click UserInfo0/Check");
             Assert.Equal("余额不足", c.Dialog());
             Assert.True(Host.Shown("CheckPanel") && !Host.Shown("CheckContent"));
-            c.Cmd("click Back");    // job 13 without balance: nothing to post
+            c.Cmd("click Back");    // without balance there is no report to post
             Assert.True(Host.Shown("UserInfoPanel") && !Host.Shown("DialogPanel"));
             Home(c);
             c.Server.SetBalance("1", 1);

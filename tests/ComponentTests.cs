@@ -13,8 +13,8 @@ using Xunit;
 using Image = UnityEngine.UI.Image;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 21–27: the components the scenes are made of, in a scene built here and run by the engine stand-in.</summary>
-public class ComponentJobTests
+/// <summary>The components the scenes are made of, in a scene built here and run by the engine stand-in.</summary>
+public class ComponentTests
 {
     [Fact]
     public void GameStates_ButtonClickAndTriggerMoveTheFlowAndWriteTexts()
