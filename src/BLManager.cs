@@ -104,7 +104,7 @@ public class BLManager : MonoBehaviour
             {
                 KeyValuePair<byte[], Action> pair;
                 lock (msgNeedSendQueue) { pair = msgNeedSendQueue.Dequeue(); }
-                SendCommandA(pair.Key, pair.Value);
+                SendCommandNow(pair.Key, pair.Value);
             }
         }
         
@@ -124,7 +124,7 @@ public class BLManager : MonoBehaviour
     /// </summary>
     /// <param name="bytes"></param>
     /// <returns></returns>
-    public bool SendCommandA(byte[] bytes,Action callback=null)
+    public bool SendCommandNow(byte[] bytes,Action callback=null)
     {
         try
         {
